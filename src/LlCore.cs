@@ -717,6 +717,7 @@ namespace evrilix.ListLabel12
 			{
 				m_Parent.UpdateLLXBase();
 			}
+			this.FileNamePendingPrint = projectFile;
 			LLException.CheckReturn(_LlPrintStart(m_hJob, (int)projectType, projectFile, (int)printMode, 0));
 			this.m_bPrintingActive = true;
 			this.m_UsedFieldsCache.Clear();
@@ -734,6 +735,7 @@ namespace evrilix.ListLabel12
 			{
 				m_Parent.UpdateLLXBase();
 			}
+			this.FileNamePendingPrint = projectFile;
 			int retVal = _LlPrintWithBoxStart(m_hJob, (int)projectType, projectFile, (int)printMode, (int)boxType, windowHandle, title);
 			if ( retVal != 0 )
 			{
