@@ -6,8 +6,8 @@
  * Mono reaches it through the dllmap config the Makefile makes from src/LlCore.cs.
  *
  * Codes: 0 is success. Codes LlCore names: -101 language not available, -998 user abort,
- * -996 progress box cancelled, -99 definition can't be used (a project filter that does not
- * parse), -18 bad parameter. The stand-in's own codes:
+ * -99 definition can't be used (a project filter that does not parse), -18 bad parameter;
+ * -996 (progress box cancelled) never comes, as no one cancels here. The stand-in's own codes:
  *   -1 bad handle       -2 wrong state (no print running, or one already running)
  *   -3 unknown name     -4 file missing, unreadable or unwritable (or a read-only storage file)
  *   -5 expression error -6 no more entries     -7 wrong project type   -8 mail without recipient
@@ -49,6 +49,7 @@
 
 /* The enum numbers LlCore's callers pass (src/LlEnums.cs). */
 enum { LANG_ENGLISH = 1, LANG_GERMAN = 2 };
+enum { VERSION_MAJOR = 1 };
 enum { TYPE_TEXT = 1, TYPE_NUMERIC = 2 };
 enum { PROJECT_LIST = 1, PROJECT_LABEL = 2 };
 enum { MODE_PREVIEW = 1 };
@@ -669,7 +670,7 @@ void LlJobClose(int h)
 
 void LlSetDebug(int on) { debug = on; }
 
-int LlGetVersion(int cmd) { return cmd == 1 ? 12 : ERR_PARAM; }
+int LlGetVersion(int cmd) { return cmd == VERSION_MAJOR ? 12 : ERR_PARAM; }
 
 void LlDebugOutputA(int indent, const char *text)
 {
