@@ -413,11 +413,21 @@ static void unload(project *p)
 	memset(p, 0, sizeof(*p));
 }
 
+/* Keeps a project line's text after its first ids under those ids, joined by spaces. */
+static void split(list *l, const char *r, int ids)
+{
+	char key[TEXT];
+	const char *d = r;
+	while(ids-- > 0)
+		d = rest(d);
+	snprintf(key, sizeof(key), "%.*s", (int)(d > r && d[-1] == ' ' ? d - r - 1 : d - r), r);
+	set(l, key, d, 0, 0);
+}
+
 static int loadproject(project *p, const char *path)
 {
 	lines l = {0};
 	int i, rc = load(&l, path);
-	char key[TEXT];
 	unload(p);
 	p->lines = 10;
 	for(i = 0; rc == 0 && i < l.n; i++)
@@ -430,26 +440,15 @@ static int loadproject(project *p, const char *path)
 		else if(starts(s, "lines"))
 			p->lines = atoi(r);
 		else if(starts(s, "let"))
-		{
-			snprintf(key, sizeof(key), "%.*s", (int)strcspn(r, " "), r);
-			set(&p->lets, key, rest(r), 0, 0);
-		}
+			split(&p->lets, r, 1);
 		else if(starts(s, "chart"))
 			set(&p->charts, r, "", 0, 0);
 		else if(starts(s, "table"))
-		{
-			snprintf(key, sizeof(key), "%.*s", (int)strcspn(r, " "), r);
-			set(&p->tables, key, rest(r), 0, 0);
-		}
-		else if(starts(s, "relation") || (starts(s, "sortorder") && strchr(r, ' ')))
-		{
-			/* the ids before the display name: three for a relation, two for a sort order */
-			const char *d = rest(rest(r));
-			if(starts(s, "relation"))
-				d = rest(d);
-			snprintf(key, sizeof(key), "%.*s", (int)(d > r && d[-1] == ' ' ? d - r - 1 : d - r), r);
-			set(starts(s, "relation") ? &p->relations : &p->dbsorts, key, d, 0, 0);
-		}
+			split(&p->tables, r, 1);
+		else if(starts(s, "relation"))
+			split(&p->relations, r, 3);
+		else if(starts(s, "sortorder") && strchr(r, ' '))
+			split(&p->dbsorts, r, 2);
 		else if(starts(s, "sortorder"))
 			snprintf(p->sortorder, sizeof(p->sortorder), "%s", r);
 		else
