@@ -223,6 +223,9 @@ static void insert(lines *l, int i, const char *s)
 static void release(lines *l)
 {
 	cut(l, 0, l->n);
+	free(l->v);
+	l->v = NULL;
+	l->cap = 0;
 }
 
 static int load(lines *l, const char *path)
@@ -298,7 +301,6 @@ static int copyfile(const char *from, const char *to)
 	if(rc == 0)
 		rc = save(&l, to);
 	release(&l);
-	free(l.v);
 	return rc;
 }
 
@@ -455,7 +457,6 @@ static int loadproject(project *p, const char *path)
 			set(&p->idents, s, "", 0, 0);
 	}
 	release(&l);
-	free(l.v);
 	return rc;
 }
 
@@ -520,7 +521,6 @@ static void printername(job *j, char *out)
 			if(starts(l.v[i], "0"))
 				snprintf(out, 256, "%s", rest(l.v[i]));
 	release(&l);
-	free(l.v);
 }
 
 static void spoolpath(char *out, const char *printer)
@@ -663,7 +663,6 @@ void LlJobClose(int h)
 		clear(l);
 	unload(&j->p);
 	release(&j->out);
-	free(j->out.v);
 	memset(j, 0, sizeof(job));
 }
 
@@ -852,7 +851,6 @@ int LlDefineLayoutA(int h, intptr_t wnd, const char *title, int type, const char
 	}
 	rc = save(&l, file);
 	release(&l);
-	free(l.v);
 	return rc;
 }
 
@@ -992,7 +990,6 @@ int LlPrintEnd(int h, int pages)
 		snprintf(path, sizeof(path), "%s/%s.ll", *j->temp ? j->temp : tempdir(), base(j->file));
 		rc = save(&l, path);
 		release(&l);
-		free(l.v);
 		return rc;
 	}
 	printername(j, printer);
@@ -1319,7 +1316,6 @@ int LlSetPrinterInPrinterFileW(int h, int type, const uint16_t *project, int ind
 	push(&l, s);
 	rc = save(&l, path);
 	release(&l);
-	free(l.v);
 	return rc;
 }
 
@@ -1335,7 +1331,6 @@ int LlSetPrinterToDefaultA(int h, int type, const char *project)
 	pushf(&l, "0", DEFAULT_PRINTER);
 	rc = save(&l, path);
 	release(&l);
-	free(l.v);
 	return rc;
 }
 
@@ -1671,7 +1666,6 @@ static int openstg(const char *file, int readonly, int create)
 	else if(load(&stgs[h].l, file) != 0 || stgs[h].l.n == 0 || !starts(stgs[h].l.v[0], "storage"))
 	{
 		release(&stgs[h].l);
-		free(stgs[h].l.v);
 		return ERR_FILE;
 	}
 	if(create && save(&stgs[h].l, file) != 0)
@@ -1703,7 +1697,6 @@ void LlStgsysStorageClose(int h)
 	if(s == NULL)
 		return;
 	release(&s->l);
-	free(s->l.v);
 	memset(s, 0, sizeof(storage));
 }
 
