@@ -971,6 +971,12 @@ int LlPrintAbort(int h)
 	return 0;
 }
 
+/* The preview storage file of a project: in path, else in the preview temp path. */
+static void previewpath(job *j, char *out, const char *file, const char *path)
+{
+	snprintf(out, PATH, "%s/%s.ll", path && *path ? path : *j->temp ? j->temp : tempdir(), base(file));
+}
+
 /* Writes the pages: to the preview storage file, or to the printer. */
 int LlPrintEnd(int h, int pages)
 {
@@ -987,7 +993,7 @@ int LlPrintEnd(int h, int pages)
 		pushf(&l, "job", base(j->file));
 		for(i = 0; i < j->out.n; i++)
 			push(&l, j->out.v[i]);
-		snprintf(path, sizeof(path), "%s/%s.ll", *j->temp ? j->temp : tempdir(), base(j->file));
+		previewpath(j, path, j->file, NULL);
 		rc = save(&l, path);
 		release(&l);
 		return rc;
@@ -1150,11 +1156,6 @@ int LlGetUsedIdentifiersA(int h, const char *file, char *buf, int size)
 }
 
 /* ---- preview ---- */
-
-static void previewpath(job *j, char *out, const char *file, const char *path)
-{
-	snprintf(out, PATH, "%s/%s.ll", path && *path ? path : *j->temp ? j->temp : tempdir(), base(file));
-}
 
 int LlPreviewSetTempPathA(int h, const char *path)
 {
