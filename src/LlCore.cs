@@ -435,7 +435,7 @@ namespace evrilix.ListLabel12
 
 		/// <summary>
 		/// On a language error this falls back to LlJobOpen(-1), which runs the same language
-		/// fallback loop when -1 is rejected.
+		/// fallback loop when -1 is rejected. Other errors throw, as in LlJobOpen.
 		/// </summary>
 		public void LlJobOpenLCID(int LCID)
 		{
@@ -444,6 +444,7 @@ namespace evrilix.ListLabel12
 			{
 				this.LlJobOpen(-1);
 			}
+			LLException.CheckReturn(m_hJob);
 		}
 
 		/// <summary>
@@ -1517,15 +1518,17 @@ namespace evrilix.ListLabel12
 
 		/// <summary>
 		/// GetHdevmode returns a global memory handle that the caller owns. It is locked to get the
-		/// pointer the engine reads, then unlocked and freed once the call returns.
+		/// pointer the engine reads, then unlocked and freed once the call returns, before its
+		/// result is checked.
 		/// </summary>
 		public void LlSetPrinterInPrinterFile(LlProject projectType, string projectFile, LlPrinterIndex printerIndex, System.Drawing.Printing.PrinterSettings printerSettings)
 		{
 			int mem = (int)(IntPtr)printerSettings.GetHdevmode();
 			int ptr = _GlobalLock(mem);
-			LLException.CheckReturn(_LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr));
+			int retVal = _LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr);
 			_GlobalUnlock(mem);
 			_GlobalFree(mem);
+			LLException.CheckReturn(retVal);
 		}
 
 		/// <summary>
@@ -1535,9 +1538,10 @@ namespace evrilix.ListLabel12
 		{
 			int mem = (int)(IntPtr)printerSettings.GetHdevmode(pageSettings);
 			int ptr = _GlobalLock(mem);
-			LLException.CheckReturn(_LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr));
+			int retVal = _LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr);
 			_GlobalUnlock(mem);
 			_GlobalFree(mem);
+			LLException.CheckReturn(retVal);
 		}
 
 //Callbacks

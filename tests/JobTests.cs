@@ -32,6 +32,15 @@ namespace evrilix.ListLabel12.Tests
 				core.LlJobClose();
 				Assert.Equal(-1, core.Handle);
 			}
+			// Once the engine's job table is full, opening by locale fails with its error.
+			List<LlCore> jobs = new List<LlCore>();
+			try
+			{
+				Assert.Throws<LLException>((Action)(() => { while(true) { jobs.Add(new LlCore()); jobs[jobs.Count - 1].LlJobOpen((int)LlLanguage.English); } }));
+				jobs.Add(new LlCore());
+				Assert.Throws<LLException>(() => jobs[jobs.Count - 1].LlJobOpenLCID(1033));
+			}
+			finally { jobs.ForEach(job => job.Dispose()); }
 		}
 
 		[Fact]
