@@ -88,10 +88,10 @@ namespace evrilix.ListLabel12
 		/// floating-point code on this thread expects it unchanged, so the value read before
 		/// loading is written back afterwards.
 		/// </summary>
-		private void InitThreadHelperForm()
+		private void LoadAddOnModules()
 		{
 			//Save FPU Control Word
-			int returnVal = controlfp(0, 0);
+			int controlWord = controlfp(0, 0);
 			// A module is loaded only while its handle is still 0. Repeated calls load each module
 			// at most once per instance, and a failed load (handle 0) is tried again on the next
 			// call.
@@ -106,7 +106,7 @@ namespace evrilix.ListLabel12
 			if ( htDLLHandle == 0 )
 				htDLLHandle = LoadLibrary("cmll12ht.llx");
 			//Restore FPU Control Word
-			controlfp(returnVal, 0xFFFFF);
+			controlfp(controlWord, 0xFFFFF);
 		}
 		/// <summary>
 		/// Entry points use decorated stdcall names, where the number after @ is the argument size
@@ -305,13 +305,13 @@ namespace evrilix.ListLabel12
 		/// </summary>
 		public LlCore()
 		{
-			InitThreadHelperForm();
+			LoadAddOnModules();
 		}
 
 		public LlCore(ListLabel parent)
 		{
 			this.m_Parent = parent;
-			InitThreadHelperForm();
+			LoadAddOnModules();
 		}
 
 		~LlCore()
