@@ -1021,12 +1021,12 @@ namespace evrilix.ListLabel12
 		{
 			// A result of 1 means the filter matches. Any other value CheckReturn returns means it
 			// does not.
-			return LLException.CheckReturn(_LlPrintWillMatchFilter(m_hJob)) == 1 ? true : false;
+			return LLException.CheckReturn(_LlPrintWillMatchFilter(m_hJob)) == 1;
 		}
 
 		public bool LlPrintDidMatchFilter()
 		{
-			return LLException.CheckReturn(_LlPrintDidMatchFilter(m_hJob)) == 1 ? true : false;
+			return LLException.CheckReturn(_LlPrintDidMatchFilter(m_hJob)) == 1;
 		}
 
 		public string LlGetFieldContents(string name)
@@ -1233,7 +1233,7 @@ namespace evrilix.ListLabel12
 			if(rect.left != 0 || rect.right != 0 || rect.bottom != 0 || rect.top != 0)
 			{
 				// 16 bytes hold four 32-bit coordinates.
-				rectPtr = Marshal.AllocHGlobal((int)16);
+				rectPtr = Marshal.AllocHGlobal(16);
 				Marshal.StructureToPtr(rect, rectPtr, false);
 			}
 
@@ -1523,7 +1523,7 @@ namespace evrilix.ListLabel12
 		/// </summary>
 		public void LlSetPrinterInPrinterFile(LlProject projectType, string projectFile, LlPrinterIndex printerIndex, System.Drawing.Printing.PrinterSettings printerSettings)
 		{
-			int mem = (int)(IntPtr)printerSettings.GetHdevmode();
+			int mem = (int)printerSettings.GetHdevmode();
 			int ptr = _GlobalLock(mem);
 			int retVal = _LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr);
 			_GlobalUnlock(mem);
@@ -1536,7 +1536,7 @@ namespace evrilix.ListLabel12
 		/// </summary>
 		public void LlSetPrinterInPrinterFile(LlProject projectType, string projectFile, LlPrinterIndex printerIndex, System.Drawing.Printing.PrinterSettings printerSettings, System.Drawing.Printing.PageSettings pageSettings)
 		{
-			int mem = (int)(IntPtr)printerSettings.GetHdevmode(pageSettings);
+			int mem = (int)printerSettings.GetHdevmode(pageSettings);
 			int ptr = _GlobalLock(mem);
 			int retVal = _LlSetPrinterInPrinterFile(m_hJob, (int)projectType, projectFile, (int)printerIndex, printerSettings.PrinterName, ptr);
 			_GlobalUnlock(mem);
@@ -1609,7 +1609,7 @@ namespace evrilix.ListLabel12
 		/// </summary>
 		public void LlRTFDisplay(int objectInstance, IntPtr hDC, RECT rect, bool restart, IntPtr state)
 		{
-			IntPtr rectPtr = Marshal.AllocHGlobal((int)16);
+			IntPtr rectPtr = Marshal.AllocHGlobal(16);
 			Marshal.StructureToPtr(rect, rectPtr, false);
 			_LlRTFDisplay(m_hJob, objectInstance, hDC, rectPtr.ToInt32(), restart, state);
 			Marshal.FreeHGlobal(rectPtr);		
@@ -1754,8 +1754,7 @@ namespace evrilix.ListLabel12
 			if(s.EndsWith(";"))
 				s = s.Substring(0, s.Length - 1);  //Remove last ;
 
-			string[] IdentifierList = s.Split(';');
-			retVal.AddRange(IdentifierList);
+			retVal.AddRange(s.Split(';'));
 
 			return retVal;
 		}

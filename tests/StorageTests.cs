@@ -5,7 +5,7 @@ using Xunit;
 namespace evrilix.ListLabel12.Tests
 {
 	/// <summary>
-	/// Job 10: storage files, made by preview prints of two records a page.
+	/// Storage files, made by preview prints of two records a page.
 	/// </summary>
 	public class StorageTests : CoreTest
 	{
